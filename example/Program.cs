@@ -11,7 +11,7 @@ namespace Calnoren.Service.Management.Contract.Example
 
     public class Program : IDisposable
     {
-        public readonly IManagementChannel Channel;
+        private readonly IManagementChannel channel;
         private readonly ServiceHost host;
         private readonly DuplexChannelFactory<IManagementChannel> factory;
         private readonly TextWriter writer;
@@ -27,8 +27,8 @@ namespace Calnoren.Service.Management.Contract.Example
             var events = DispatchProxy.Create<IManagementEvents, ConsoleEvents>();
             ((ConsoleEvents)(object)events).Writer = writer;
             factory = new DuplexChannelFactory<IManagementChannel>(new InstanceContext(events), binding, address);
-            Channel = factory.CreateChannel();
-            Channel.SubscribeToEvents();
+            channel = factory.CreateChannel();
+            channel.SubscribeToEvents();
         }
 
         public static void Main(string[] args)
@@ -49,7 +49,7 @@ namespace Calnoren.Service.Management.Contract.Example
             try
             {
                 var operation = typeof(IManagementChannel).GetMethod(words.Dequeue()) ?? throw new ArgumentException("Unknown operation");
-                var answer = operation.Invoke(Channel, operation.GetParameters().Select(p => Value(p.ParameterType, words)).ToArray());
+                var answer = operation.Invoke(channel, operation.GetParameters().Select(p => Value(p.ParameterType, words)).ToArray());
                 if (operation.ReturnType != typeof(void))
                 {
                     writer.WriteLine(Format(answer));
